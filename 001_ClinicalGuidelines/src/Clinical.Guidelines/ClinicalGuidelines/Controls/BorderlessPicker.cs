@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace ClinicalGuidelines.Controls
+{
+    public class BorderlessPicker : Picker
+    {
+           
+
+        public BorderlessPicker()
+        {
+           
+        }
+    }
+}

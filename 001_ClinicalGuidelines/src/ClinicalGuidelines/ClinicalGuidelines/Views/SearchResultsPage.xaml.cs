@@ -1,0 +1,13 @@
+using ClinicalGuidelines.ViewModels;
+using Xamarin.Forms;
+
+namespace ClinicalGuidelines.Views
+{
+    public partial class SearchResultsPage : ContentPage
+    {
+        public SearchResultsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace ClinicalGuidelines.Views
+{
+    public partial class SectionDisplayPage : ContentPage
+    {
+        public SectionDisplayPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

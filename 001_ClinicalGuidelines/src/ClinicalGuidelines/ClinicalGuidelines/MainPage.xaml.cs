@@ -1,4 +1,3 @@
-using ClinicalGuidelines.Services;
 using Xamarin.Forms;
 using ClinicalGuidelines.Data;
 using Xamarin.Essentials;

@@ -24,7 +24,7 @@ namespace ClinicalGuidelines.Data
 
             var options = new OidcClientOptions
             {
-                Authority = @"https://identity.example/",
+                Authority = Environment.GetEnvironmentVariable("GUIDELINES_AUTHORITY") ?? @"https://identity.example/",
                 ClientId = @"YOUR_CLIENT_ID",
                 Scope = "openid profile role userapi",
                 RedirectUri = @"clinicalguidelines://",
@@ -58,7 +58,7 @@ namespace ClinicalGuidelines.Data
 
                 if (user.Roles.Contains("member") || user.Roles.Contains("staff"))
                 {
-                    var apiResponse = await CGApiHelper.SendGetRequestAsync(@"https://userapi.example/clinicalguidelines/firestoreauth", result.AccessToken);
+                    var apiResponse = await CGApiHelper.SendGetRequestAsync(Environment.GetEnvironmentVariable("GUIDELINES_USER_API") ?? @"https://userapi.example/clinicalguidelines/firestoreauth", result.AccessToken);
 
                     user.FirestoreRefreshToken = await apiResponse.Content.ReadAsStringAsync();
 

@@ -54,6 +54,10 @@ namespace ClinicalGuidelines.Models
             {
                 return KgToGrams(kgVal);
             }
+            else if (desiredType.ToLower() == "kilograms")
+            {
+                return kgVal;
+            }
             else//Milligrams
             {
                 return KgToMilligrams(kgVal);

@@ -1,7 +1,6 @@
 using ClinicalGuidelines.Data;
 using ClinicalGuidelines.Models;
 using ClinicalGuidelines.Models.FirebaseModels;
-using ClinicalGuidelines.Services;
 using ClinicalGuidelines.Views;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ClinicalGuidelines.CMS;
 using ClinicalGuidelines.Models.FirebaseModels;
 using System.Collections.ObjectModel;
 using ClinicalGuidelines.Data;

@@ -1,4 +1,3 @@
-using Android.OS;
 using ClinicalGuidelines.Models.FirebaseModels;
 using Firebase.Firestore;
 using Java.Lang;

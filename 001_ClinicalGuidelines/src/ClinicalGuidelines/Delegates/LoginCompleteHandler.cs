@@ -1,0 +1,4 @@
+namespace ClinicalGuidelines.Delegates
+{
+    public delegate void LoginCompleteHandler(bool success);
+}

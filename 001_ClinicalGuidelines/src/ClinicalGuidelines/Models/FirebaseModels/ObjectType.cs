@@ -1,0 +1,10 @@
+namespace ClinicalGuidelines.Models.FirebaseModels
+{
+    public enum ObjectType
+    {
+        Section,
+        Content,
+        MediaReference,
+        Calculator
+    }
+}

@@ -1,0 +1,91 @@
+using ClinicalGuidelines.Models.FirebaseModels;
+using Firebase.Firestore;
+using Java.Lang;
+using System;
+using System.Linq;
+
+namespace ClinicalGuidelines.Droid.Dependancies
+{
+    public class FirestoreContentListener : Java.Lang.Object, IEventListener
+    {
+        public FirestoreDB database { get; set; }
+
+        public FirestoreContentListener(FirestoreDB dbRef)
+        {
+            database = dbRef;
+        }
+
+        public void OnEvent(Java.Lang.Object obj, FirebaseFirestoreException error)
+        {
+            if (error != null)
+            {
+                return;
+            }
+            LoadContentData((QuerySnapshot)obj);
+        }
+
+        private void LoadContentData(QuerySnapshot snapshot)
+        {
+            for (var i = 0; i < snapshot.DocumentChanges.Count; i++)
+            {
+                var change = snapshot.DocumentChanges[i];
+                var newItem = new Content
+                {
+                    Type = ObjectType.Content,
+                    Id = change.Document.Id,
+                    Name = (change.Document.Data.ContainsKey("Name") && change.Document.Data["Name"] != null) ? change.Document.Data["Name"].ToString() : null,
+                    Title = (change.Document.Data.ContainsKey("Title") && change.Document.Data["Title"] != null) ? change.Document.Data["Title"].ToString() : null,
+                    GroupingHeader = (change.Document.Data.ContainsKey("GroupingHeader") && change.Document.Data["GroupingHeader"] != null) ? change.Document.Data["GroupingHeader"].ToString() : null,
+                    IconURL = (change.Document.Data.ContainsKey("IconURL") && change.Document.Data["IconURL"] != null) ? change.Document.Data["IconURL"].ToString() : null,
+                    Body = (change.Document.Data.ContainsKey("Body") && change.Document.Data["Body"] != null) ? change.Document.Data["Body"].ToString() : null,
+                    References = (change.Document.Data.ContainsKey("References") && change.Document.Data["References"] != null) ? change.Document.Data["References"].ToString() : null,
+                    CreatedDate = (change.Document.Data.ContainsKey("CreatedDate") && change.Document.Data["CreatedDate"] != null) ? DateTimeOffset.FromUnixTimeSeconds(GetTimestampSeconds(change.Document.Data["CreatedDate"])).DateTime : default,
+                };
+
+                var newObject = (Content)newItem;
+                var existingObject = database.Content.Where(x => x.Id == change.Document.Id).FirstOrDefault();
+
+                if (change.GetType() == DocumentChange.Type.Added)
+                {
+                    if (existingObject == null)
+                    {
+                        database.Content.Add(newObject);
+                    }
+                }
+                else if (change.GetType() == DocumentChange.Type.Modified)
+                {
+                    if (existingObject != null)
+                    {
+                        int index = database.Content.IndexOf(existingObject);
+                        database.Content.RemoveAt(index);
+                        database.Content.Insert(index, newObject);
+                    }
+                    else
+                    {
+                        database.Content.Add(newObject);
+                    }
+                }
+                else if (change.GetType() == DocumentChange.Type.Removed)
+                {
+                    if (existingObject != null)
+                    {
+                        database.Content.Remove(existingObject);
+                    }
+                }
+            }
+        }
+
+        private long GetTimestampSeconds(Java.Lang.Object obj)
+        {
+            try
+            {
+                var timestamp = (Firebase.Timestamp)obj;
+                return timestamp.Seconds;
+            }
+            catch (System.Exception)
+            {
+                return 0;
+            }
+        }
+    }
+}

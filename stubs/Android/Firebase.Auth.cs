@@ -1,0 +1,57 @@
+// Stand-in for Firebase.Auth of the Firebase bindings: signs in with the custom token (a JWT holding "uid") that the user API gives.
+using System;
+using System.Text.Json;
+using Android.Gms.Tasks;
+
+namespace Firebase.Auth
+{
+    public class FirebaseUser : Java.Lang.Object
+    {
+        public string Uid { get; }
+
+        internal FirebaseUser(string uid)
+        {
+            Uid = uid;
+        }
+    }
+
+    public class FirebaseAuth : Java.Lang.Object
+    {
+        public static FirebaseAuth Instance { get; } = new FirebaseAuth();
+
+        public FirebaseUser CurrentUser { get; private set; }
+
+        public Task SignInWithCustomToken(string token)
+        {
+            var uid = ReadUid(token);
+            if (string.IsNullOrEmpty(uid))
+            {
+                return new Task(false);
+            }
+            CurrentUser = new FirebaseUser(uid);
+            return new Task(true);
+        }
+
+        public void SignOut()
+        {
+            CurrentUser = null;
+        }
+
+        private static string ReadUid(string token)
+        {
+            try
+            {
+                var payload = token.Split('.')[1].Replace('-', '+').Replace('_', '/');
+                payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
+                using (var json = JsonDocument.Parse(Convert.FromBase64String(payload)))
+                {
+                    return json.RootElement.TryGetProperty("uid", out var uid) && uid.ValueKind == JsonValueKind.String ? uid.GetString() : null;
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+    }
+}

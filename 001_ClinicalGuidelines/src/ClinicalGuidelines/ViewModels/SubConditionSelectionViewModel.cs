@@ -96,6 +96,11 @@ namespace ClinicalGuidelines.ViewModels
                 {
                     DisplayObject current = App.FirestoreDB.FindObjectByReferenceId(reference);
 
+                    if (current == null)
+                    {
+                        continue;
+                    }
+
                     if(currentHeader != current.GroupingHeader)
                     {
                         currentGroup = new SubConditionGroup { GroupTitle = current.GroupingHeader ?? "" };

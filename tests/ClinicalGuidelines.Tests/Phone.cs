@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using ClinicalGuidelines;
 using ClinicalGuidelines.Example;
+using Microsoft.AspNetCore.Builder;
 using Xamarin.Forms;
 using Xunit;
 
@@ -29,6 +29,18 @@ namespace ClinicalGuidelines.Tests
         {
             App.FirebaseAuth?.SignOut();
             return Capture(() => Program.Run(new StringReader(string.Join("\n", lines))));
+        }
+
+        // the sign-in service for one user, and the app pointed at it
+        public static WebApplication SignInService(string sub, string role)
+        {
+            var user = Path.GetTempFileName();
+            File.WriteAllText(user, $"{{\"sub\": \"{sub}\", \"given_name\": \"Test\", \"family_name\": \"User\", \"role\": [\"{role}\"]}}");
+            var service = SignIn.SignInService.Start(user, "http://127.0.0.1:0");
+            var url = service.Urls.First();
+            Environment.SetEnvironmentVariable("GUIDELINES_AUTHORITY", url + "/");
+            Environment.SetEnvironmentVariable("GUIDELINES_USER_API", url + "/clinicalguidelines/firestoreauth");
+            return service;
         }
 
         // the screen of the app that is running, after the lines

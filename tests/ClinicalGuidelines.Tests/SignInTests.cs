@@ -1,0 +1,53 @@
+using Xamarin.Essentials;
+using Xunit;
+
+namespace ClinicalGuidelines.Tests
+{
+    public class SignInTests
+    {
+        [Fact]
+        public void AMemberIsSignedInAfterTheLegalNoticeAndCanLogOutAndInAgain()
+        {
+            using var service = Phone.SignInService("1001", "Member");
+
+            var screens = Phone.Start("1");
+
+            Assert.Contains("! Legal Notice: Adherence to these guidelines", screens);
+            Assert.StartsWith("== HOME\n(backgroundswirl)", Phone.Last(screens));
+            Assert.True(App.FirebaseAuth.IsSignedIn);
+            Assert.Equal("1001", Preferences.Get("AptifyUserId", ""));
+
+            Assert.StartsWith("== \n(loginheader)\n[1] Login with AAD", Phone.Last(Phone.Type("menu", "5")));
+            Assert.False(App.FirebaseAuth.IsSignedIn);
+
+            Assert.StartsWith("== HOME", Phone.Last(Phone.Type("1")));
+            Assert.Equal("1001", App.FirebaseAuth.User.AptifyUserId);
+        }
+
+        [Fact]
+        public void AnyoneElseGetsTheMembersOnlyAlertAndStaysOnTheLoginPage()
+        {
+            using var service = Phone.SignInService("2002", "guest");
+
+            var screens = Phone.Start("1");
+
+            Assert.Contains("! Login: This app is available for Academy members only.", screens);
+            Assert.StartsWith("== \n(loginheader)", Phone.Last(screens));
+            Assert.False(App.FirebaseAuth.IsSignedIn);
+        }
+
+        [Fact]
+        public void WithoutTheSignInServiceTheLoginPageStaysAndTheAppGoesOn()
+        {
+            using (Phone.SignInService("1001", "member"))
+            {
+            }
+
+            var screens = Phone.Start("1", "back");
+
+            Assert.StartsWith("== \n(loginheader)", Phone.Last(screens.Substring(0, screens.LastIndexOf("\n== "))));
+            Assert.StartsWith("== HOME", Phone.Last(screens));
+            Assert.False(App.FirebaseAuth.IsSignedIn);
+        }
+    }
+}

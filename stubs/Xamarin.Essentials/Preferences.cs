@@ -9,49 +9,27 @@ namespace Xamarin.Essentials
 
         public static string Get(string key, string defaultValue)
         {
-            lock (values)
-            {
-                return values.TryGetValue(key, out var value) && value is string text ? text : defaultValue;
-            }
+            return values.TryGetValue(key, out var value) ? (string)value : defaultValue;
         }
 
         public static bool Get(string key, bool defaultValue)
         {
-            lock (values)
-            {
-                return values.TryGetValue(key, out var value) && value is bool flag ? flag : defaultValue;
-            }
+            return values.TryGetValue(key, out var value) ? (bool)value : defaultValue;
         }
 
         public static void Set(string key, string value)
         {
-            lock (values)
-            {
-                if (value == null)
-                {
-                    values.Remove(key);
-                }
-                else
-                {
-                    values[key] = value;
-                }
-            }
+            values[key] = value;
         }
 
         public static void Set(string key, bool value)
         {
-            lock (values)
-            {
-                values[key] = value;
-            }
+            values[key] = value;
         }
 
         public static void Clear()
         {
-            lock (values)
-            {
-                values.Clear();
-            }
+            values.Clear();
         }
     }
 }

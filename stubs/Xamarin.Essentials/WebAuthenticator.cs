@@ -9,50 +9,24 @@ namespace Xamarin.Essentials
 {
     public static class WebAuthenticator
     {
-        private const int MaxRedirects = 20;
-
         public static async Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl)
         {
-            using (var handler = new HttpClientHandler { AllowAutoRedirect = false })
-            using (var client = new HttpClient(handler))
+            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
             {
                 var current = url;
-
-                for (var i = 0; i <= MaxRedirects; i++)
+                while (!current.OriginalString.StartsWith(callbackUrl.OriginalString, StringComparison.OrdinalIgnoreCase))
                 {
-                    if (current.OriginalString.StartsWith(callbackUrl.OriginalString, StringComparison.OrdinalIgnoreCase))
+                    using (var response = await client.GetAsync(current))
                     {
-                        return new WebAuthenticatorResult(current.OriginalString);
-                    }
-
-                    HttpResponseMessage response;
-
-                    try
-                    {
-                        response = await client.GetAsync(current);
-                    }
-                    catch (HttpRequestException)
-                    {
-                        // the browser shows an error page, which the user closes
-                        throw new TaskCanceledException();
-                    }
-
-                    using (response)
-                    {
-                        var status = (int)response.StatusCode;
-                        var location = response.Headers.Location;
-
-                        if (status < 300 || status > 399 || location == null)
+                        if (response.Headers.Location == null)
                         {
                             // the browser stays on a page, which the user closes
                             throw new TaskCanceledException();
                         }
-
-                        current = location.IsAbsoluteUri ? location : new Uri(current, location);
+                        current = new Uri(current, response.Headers.Location);
                     }
                 }
-
-                throw new TaskCanceledException();
+                return new WebAuthenticatorResult(current.OriginalString);
             }
         }
     }

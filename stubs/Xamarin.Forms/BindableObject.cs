@@ -78,11 +78,6 @@ namespace Xamarin.Forms
             }
         }
 
-        public void SetBinding(BindableProperty property, BindingBase binding)
-        {
-            SetBinding(property.PropertyName, (Binding)binding);
-        }
-
         public void SetDynamicResource(BindableProperty property, string key)
         {
             SetValue(property, Application.Current.Resources[key]);

@@ -175,7 +175,6 @@ namespace Xamarin.Forms
 
     public class ShellContent : Element
     {
-        public string Title { get { return Get<string>(); } set { Set(value); } }
         public DataTemplate ContentTemplate { get { return Get<DataTemplate>(); } set { Set(value); } }
     }
 

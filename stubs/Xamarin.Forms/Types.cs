@@ -9,15 +9,14 @@ namespace Xamarin.Forms
     public enum StackOrientation { Vertical, Horizontal }
     public enum TextAlignment { Start, Center, End }
     public enum FontAttributes { None, Bold, Italic }
-    public enum TextTransform { None, Default, Lowercase, Uppercase }
+    public enum TextTransform { Default, Uppercase }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum SeparatorVisibility { Default, None }
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
+    public enum ReturnType { Default, Done }
     public enum GridUnitType { Absolute, Star, Auto }
     public enum LayoutAlignment { Start, Center, End, Fill }
 
-    [Flags]
-    public enum AbsoluteLayoutFlags { None = 0, XProportional = 1, YProportional = 2, WidthProportional = 4, HeightProportional = 8, PositionProportional = 3, SizeProportional = 12, All = 15 }
+    public enum AbsoluteLayoutFlags { None, All }
 
     public readonly record struct Color(double R, double G, double B, double A)
     {
@@ -103,7 +102,6 @@ namespace Xamarin.Forms
 
     public readonly record struct LayoutOptions(LayoutAlignment Alignment, bool Expands)
     {
-        public static LayoutOptions Start { get; } = new LayoutOptions(LayoutAlignment.Start, false);
         public static LayoutOptions Center { get; } = new LayoutOptions(LayoutAlignment.Center, false);
         public static LayoutOptions End { get; } = new LayoutOptions(LayoutAlignment.End, false);
         public static LayoutOptions Fill { get; } = new LayoutOptions(LayoutAlignment.Fill, false);

@@ -119,6 +119,10 @@ namespace ClinicalGuidelines.Tests
 
             Send(listener, DocumentChange.Type.Removed, "doc", Fields(field, "Modified"));
             Assert.DoesNotContain(items(), item => item.Id == "doc");
+
+            Send(listener, DocumentChange.Type.Modified, "doc", Fields(field, "Modified"));
+            Assert.Contains(("doc", "Modified"), items());
+            Send(listener, DocumentChange.Type.Removed, "doc", Fields(field, "Modified"));
         }
 
         private static Dictionary<string, Java.Lang.Object> Fields(string field, string value)

@@ -1,3 +1,4 @@
+using ClinicalGuidelines.Models;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -22,6 +23,20 @@ namespace ClinicalGuidelines.Tests
 
             Assert.StartsWith("== HOME", Phone.Last(Phone.Type("1")));
             Assert.Equal("1001", App.FirebaseAuth.User.AptifyUserId);
+        }
+
+        [Fact]
+        public void AFirestoreTokenWithoutAUserFailsTheSignIn()
+        {
+            Phone.Start();
+            bool? signedIn = null;
+
+            App.FirebaseAuth.SignIn(success => signedIn = success, new GuidelinesUser { AptifyUserId = "1001", FirestoreRefreshToken = "no.token" });
+            Phone.Type();
+
+            Assert.False(signedIn);
+            Assert.False(App.FirebaseAuth.IsSignedIn);
+            Assert.Equal("", Preferences.Get("AptifyUserId", ""));
         }
 
         [Fact]

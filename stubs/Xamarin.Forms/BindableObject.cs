@@ -229,6 +229,13 @@ namespace Xamarin.Forms
             return new ElementCollection<T> { Owner = this };
         }
 
+        // sets a property that holds a child element, which takes this element as its parent
+        internal void SetChild<T>(T child, [CallerMemberName] string name = null) where T : BindableObject
+        {
+            Set(child, name);
+            Adopt(child);
+        }
+
         internal void Adopt(BindableObject child)
         {
             if (child is Element element)

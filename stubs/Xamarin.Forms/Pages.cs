@@ -110,11 +110,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get { return Get<View>(); }
-            set
-            {
-                Set(value);
-                Adopt(value);
-            }
+            set { SetChild(value); }
         }
 
         internal override IEnumerable<BindableObject> LogicalChildren => base.LogicalChildren.Append(Content);

@@ -138,11 +138,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get { return Get<View>(); }
-            set
-            {
-                Set(value);
-                Adopt(value);
-            }
+            set { SetChild(value); }
         }
 
         internal override IEnumerable<BindableObject> LogicalChildren => new[] { Content };
@@ -256,11 +252,7 @@ namespace Xamarin.Forms
         public WebViewSource Source
         {
             get { return Get<WebViewSource>(); }
-            set
-            {
-                Set(value);
-                Adopt(value);
-            }
+            set { SetChild(value); }
         }
 
         internal override IEnumerable<BindableObject> LogicalChildren => new[] { Source };
@@ -323,11 +315,7 @@ namespace Xamarin.Forms
         public View View
         {
             get { return Get<View>(); }
-            set
-            {
-                Set(value);
-                Adopt(value);
-            }
+            set { SetChild(value); }
         }
 
         internal override IEnumerable<BindableObject> LogicalChildren => base.LogicalChildren.Append(View);

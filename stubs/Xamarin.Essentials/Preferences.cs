@@ -1,11 +1,16 @@
-// Stand-in for Xamarin.Essentials.Preferences: the device's key/value settings, kept in memory.
+// Stand-in for Xamarin.Essentials.Preferences: the device's key/value settings, kept in memory, or between starts in a file under the folder named by DEVICE_STORAGE.
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace Xamarin.Essentials
 {
     public static class Preferences
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static readonly string storage = Environment.GetEnvironmentVariable("DEVICE_STORAGE");
+
+        private static readonly Dictionary<string, object> values = Load();
 
         public static string Get(string key, string defaultValue)
         {
@@ -20,16 +25,44 @@ namespace Xamarin.Essentials
         public static void Set(string key, string value)
         {
             values[key] = value;
+            Save();
         }
 
         public static void Set(string key, bool value)
         {
             values[key] = value;
+            Save();
         }
 
         public static void Clear()
         {
             values.Clear();
+            Save();
+        }
+
+        private static Dictionary<string, object> Load()
+        {
+            var loaded = new Dictionary<string, object>();
+            if (!string.IsNullOrEmpty(storage) && File.Exists(Path.Combine(storage, "preferences.json")))
+            {
+                using (var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(storage, "preferences.json"))))
+                {
+                    foreach (var value in json.RootElement.EnumerateObject())
+                    {
+                        loaded[value.Name] = value.Value.ValueKind is JsonValueKind.True or JsonValueKind.False ? value.Value.GetBoolean() : value.Value.GetString();
+                    }
+                }
+            }
+            return loaded;
+        }
+
+        private static void Save()
+        {
+            if (!string.IsNullOrEmpty(storage))
+            {
+                Directory.CreateDirectory(storage);
+                File.WriteAllText(Path.Combine(storage, "preferences.json"), JsonSerializer.Serialize(values));
+            }
         }
     }
 }

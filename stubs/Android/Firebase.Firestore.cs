@@ -1,8 +1,9 @@
-// Stand-in for Firebase.Firestore of the Firebase bindings: a small store in memory, loaded from the JSON file named by FIRESTORE_DATA.
+// Stand-in for Firebase.Firestore of the Firebase bindings: a small store in memory, loaded from the JSON file named by FIRESTORE_DATA, which keeps what the app writes.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using Android.Gms.Tasks;
 using Android.Runtime;
@@ -29,13 +30,16 @@ namespace Firebase.Firestore
 
         private readonly Dictionary<string, CollectionReference> collections = new Dictionary<string, CollectionReference>();
 
+        private readonly string path;
+
         public static FirebaseFirestore Instance => instance ?? (instance = new FirebaseFirestore());
 
         private FirebaseFirestore()
         {
-            var path = Environment.GetEnvironmentVariable("FIRESTORE_DATA");
+            path = Environment.GetEnvironmentVariable("FIRESTORE_DATA");
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
             {
+                path = null;
                 return;
             }
             using (var json = JsonDocument.Parse(File.ReadAllText(path)))
@@ -64,6 +68,62 @@ namespace Firebase.Firestore
                 collections[collectionPath] = collection;
             }
             return collection;
+        }
+
+        // the server keeps the collections in the file that it loaded, in the same format
+        internal void Save()
+        {
+            if (path == null)
+            {
+                return;
+            }
+            using (var stream = File.Create(path))
+            using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+            {
+                writer.WriteStartObject();
+                foreach (var collection in collections)
+                {
+                    writer.WriteStartObject(collection.Key);
+                    foreach (var document in collection.Value.Documents)
+                    {
+                        writer.WriteStartObject(document.Id);
+                        foreach (var field in document.Data)
+                        {
+                            writer.WritePropertyName(field.Key);
+                            WriteJava(writer, field.Value);
+                        }
+                        writer.WriteEndObject();
+                    }
+                    writer.WriteEndObject();
+                }
+                writer.WriteEndObject();
+            }
+        }
+
+        private static void WriteJava(Utf8JsonWriter writer, Java.Lang.Object value)
+        {
+            switch (value)
+            {
+                case null:
+                    writer.WriteNullValue();
+                    break;
+                case JavaList list:
+                    writer.WriteStartArray();
+                    foreach (Java.Lang.Object item in list)
+                    {
+                        WriteJava(writer, item);
+                    }
+                    writer.WriteEndArray();
+                    break;
+                case Timestamp timestamp:
+                    writer.WriteStartObject();
+                    writer.WriteNumber("seconds", timestamp.Seconds);
+                    writer.WriteEndObject();
+                    break;
+                default:
+                    writer.WriteStringValue(value.ToString());
+                    break;
+            }
         }
 
         private static Java.Lang.Object ToJava(JsonElement value)
@@ -137,6 +197,7 @@ namespace Firebase.Firestore
         {
             var document = new DocumentSnapshot(Guid.NewGuid().ToString("N").Substring(0, 20), new Dictionary<string, Java.Lang.Object>(((Java.Util.HashMap)data).Entries));
             Documents.Add(document);
+            FirebaseFirestore.Instance.Save();
             Notify(DocumentChange.Type.Added, document);
             return new Task(true);
         }
@@ -176,6 +237,7 @@ namespace Firebase.Firestore
             if (document != null)
             {
                 collection.Documents.Remove(document);
+                FirebaseFirestore.Instance.Save();
                 collection.Notify(DocumentChange.Type.Removed, document);
             }
             return new Task(true);

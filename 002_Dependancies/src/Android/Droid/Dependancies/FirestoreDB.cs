@@ -27,6 +27,10 @@ namespace ClinicalGuidelines.Droid.Dependancies
             FirebaseFirestore.Instance.Collection("Content").AddSnapshotListener(new FirestoreContentListener(this));
             FirebaseFirestore.Instance.Collection("MediaReferences").AddSnapshotListener(new FirestoreMediaReferencesListener(this));
             FirebaseFirestore.Instance.Collection("Calculators").AddSnapshotListener(new FirestoreCalculatorListener(this));
+            if (App.FirebaseAuth.IsSignedIn)
+            {
+                StartBookmarkListener();
+            }
         }
 
         public DisplayObject FindObjectByReferenceId(string referenceId)

@@ -17,9 +17,12 @@ namespace ClinicalGuidelines.Tests
             Assert.StartsWith("== HOME\n(backgroundswirl)", Phone.Last(screens));
             Assert.True(App.FirebaseAuth.IsSignedIn);
             Assert.Equal("1001", Preferences.Get("AptifyUserId", ""));
+            Assert.Equal("", Preferences.Get("FirestoreRefreshToken", ""));
+            Assert.NotEmpty(SecureStorage.GetAsync("FirestoreRefreshToken").Result);
 
             Assert.StartsWith("== \n(loginheader)\n[1] Login with AAD", Phone.Last(Phone.Type("menu", "5")));
             Assert.False(App.FirebaseAuth.IsSignedIn);
+            Assert.Null(SecureStorage.GetAsync("FirestoreRefreshToken").Result);
 
             Assert.StartsWith("== HOME", Phone.Last(Phone.Type("1")));
             Assert.Equal("1001", App.FirebaseAuth.User.AptifyUserId);

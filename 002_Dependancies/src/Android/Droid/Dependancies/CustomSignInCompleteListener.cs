@@ -32,8 +32,8 @@ namespace ClinicalGuidelines.Droid.Dependancies
                 Preferences.Set(nameof(GuidelinesUser.Credentials), user.Credentials);
                 Preferences.Set(nameof(GuidelinesUser.MemberType), user.MemberType);
                 Preferences.Set(nameof(GuidelinesUser.MemberCategory), user.MemberCategory);
-                Preferences.Set(nameof(GuidelinesUser.IdentityRefreshToken), user.IdentityRefreshToken);
-                Preferences.Set(nameof(GuidelinesUser.FirestoreRefreshToken), user.FirestoreRefreshToken);
+                await SecureStorage.SetAsync(nameof(GuidelinesUser.IdentityRefreshToken), user.IdentityRefreshToken);
+                await SecureStorage.SetAsync(nameof(GuidelinesUser.FirestoreRefreshToken), user.FirestoreRefreshToken);
                 App.FirestoreDB.StartBookmarkListener();
             }
             loginHandler.Invoke(task.IsSuccessful);

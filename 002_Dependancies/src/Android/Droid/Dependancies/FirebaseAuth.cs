@@ -31,8 +31,8 @@ namespace ClinicalGuidelines.Droid.Dependancies
                     Credentials = Preferences.Get(nameof(GuidelinesUser.Credentials), string.Empty),
                     MemberType = Preferences.Get(nameof(GuidelinesUser.MemberType), string.Empty),
                     MemberCategory = Preferences.Get(nameof(GuidelinesUser.MemberCategory), string.Empty),
-                    IdentityRefreshToken = Preferences.Get(nameof(GuidelinesUser.IdentityRefreshToken), string.Empty),
-                    FirestoreRefreshToken = Preferences.Get(nameof(GuidelinesUser.FirestoreRefreshToken), string.Empty),
+                    IdentityRefreshToken = SecureStorage.GetAsync(nameof(GuidelinesUser.IdentityRefreshToken)).Result ?? string.Empty,
+                    FirestoreRefreshToken = SecureStorage.GetAsync(nameof(GuidelinesUser.FirestoreRefreshToken)).Result ?? string.Empty,
                 };
             }
         }
@@ -56,6 +56,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
                 App.FirestoreDB.StopBookmarkListener();
                 User = null;
                 Preferences.Clear();
+                SecureStorage.RemoveAll();
                 return true;
             }
             catch (System.Exception)

@@ -1,0 +1,45 @@
+// Stand-in for Xamarin.Essentials.SecureStorage: on the phone the values are encrypted with a key of the Android KeyStore; here they are kept in memory, or between starts in a file of their own under the folder named by DEVICE_STORAGE.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public static class SecureStorage
+    {
+        private static readonly string storage = Environment.GetEnvironmentVariable("DEVICE_STORAGE");
+
+        private static readonly Dictionary<string, string> values = !string.IsNullOrEmpty(storage) && File.Exists(Path.Combine(storage, "secure-storage.json"))
+            ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(storage, "secure-storage.json")))
+            : new Dictionary<string, string>();
+
+        public static Task<string> GetAsync(string key)
+        {
+            return Task.FromResult(values.TryGetValue(key, out var value) ? value : null);
+        }
+
+        public static Task SetAsync(string key, string value)
+        {
+            values[key] = value;
+            Save();
+            return Task.CompletedTask;
+        }
+
+        public static void RemoveAll()
+        {
+            values.Clear();
+            Save();
+        }
+
+        private static void Save()
+        {
+            if (!string.IsNullOrEmpty(storage))
+            {
+                Directory.CreateDirectory(storage);
+                File.WriteAllText(Path.Combine(storage, "secure-storage.json"), JsonSerializer.Serialize(values));
+            }
+        }
+    }
+}

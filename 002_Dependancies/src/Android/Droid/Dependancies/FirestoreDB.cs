@@ -1,3 +1,4 @@
+using Android.Gms.Extensions;
 using ClinicalGuidelines.Interfaces;
 using ClinicalGuidelines.Models.FirebaseModels;
 using Firebase.Firestore;
@@ -78,8 +79,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
 
         public Task RemoveBookmark(BookmarkSpot bookmark)
         {
-            FirebaseFirestore.Instance.Collection("Bookmarks").Document(bookmark.Id).Delete();
-            return Task.CompletedTask;
+            return FirebaseFirestore.Instance.Collection("Bookmarks").Document(bookmark.Id).Delete().AsAsync();
         }
     }
 }

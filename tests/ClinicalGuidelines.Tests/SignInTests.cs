@@ -1,3 +1,4 @@
+using System.Linq;
 using ClinicalGuidelines.Models;
 using Xamarin.Essentials;
 using Xunit;
@@ -40,6 +41,19 @@ namespace ClinicalGuidelines.Tests
             Assert.False(signedIn);
             Assert.False(App.FirebaseAuth.IsSignedIn);
             Assert.Equal("", Preferences.Get("AptifyUserId", ""));
+        }
+
+        [Fact]
+        public void AnErrorFromTheUserApiLeavesTheMemberSignedOutWithoutTheLegalNotice()
+        {
+            using var service = Phone.SignInService("1001", "member");
+            System.Environment.SetEnvironmentVariable("GUIDELINES_USER_API", service.Urls.First() + "/clinicalguidelines/unknown");
+
+            var screens = Phone.Start("1");
+
+            Assert.DoesNotContain("! Legal Notice", screens);
+            Assert.StartsWith("== \n(loginheader)", Phone.Last(screens));
+            Assert.False(App.FirebaseAuth.IsSignedIn);
         }
 
         [Fact]

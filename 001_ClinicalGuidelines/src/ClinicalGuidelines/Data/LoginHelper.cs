@@ -60,6 +60,12 @@ namespace ClinicalGuidelines.Data
                 {
                     var apiResponse = await CGApiHelper.SendGetRequestAsync(Environment.GetEnvironmentVariable("GUIDELINES_USER_API") ?? @"https://userapi.example/clinicalguidelines/firestoreauth", result.AccessToken);
 
+                    if (!apiResponse.IsSuccessStatusCode)
+                    {
+                        handler.Invoke(false);
+                        return;
+                    }
+
                     user.FirestoreRefreshToken = await apiResponse.Content.ReadAsStringAsync();
 
                     App.FirebaseAuth.SignIn(handler, user);

@@ -8,7 +8,7 @@ namespace ClinicalGuidelines.Tests
         [Fact]
         public void TheCalculatorRefusesAnEmptyEntryThenRecommendsByTheConvertedWeight()
         {
-            var screens = Phone.Start("back", "2", "3", "3", "1 25", "3", "1", "1 22", "2 Pounds", "3").Split("\n== ");
+            var screens = Phone.Start("back", "2", "3", "3", "1 25", "3", "1", "1 22", "2 Pounds", "3", "1", "1 -", "3").Split("\n== ");
 
             Assert.StartsWith("Weight-Based Dosing Dosing Calculator\nWeight\n[1] entry: \n[2] picker: Kilograms (Kilograms|Pounds)\n[3] Next (backarrow)\n", screens[3]);
             Assert.Contains("[1] entry:  (!)\n[2] picker: Kilograms (Kilograms|Pounds)\n[3] Next (backarrow)\n", screens[4]);
@@ -17,6 +17,7 @@ namespace ClinicalGuidelines.Tests
             Assert.Contains("[1] entry: 25\n[2] picker: Kilograms (Kilograms|Pounds)\n", screens[7]);
             Assert.Contains("Give 250 mg", screens[10]);
             Assert.DoesNotContain("Give 500 mg", screens[10]);
+            Assert.Contains("[1] entry: - (!)\n", screens[13]);
         }
 
         [Fact]

@@ -166,17 +166,17 @@ namespace ClinicalGuidelines.Controls
 
                     Console.WriteLine("###### Element Value: " + entryBox.ClassId + " = " + entryBox.Text);
 
-                    if (!string.IsNullOrWhiteSpace(entryBox.Text))
+                    if (Double.TryParse(entryBox.Text, out double value))
                     {
                         FormInputValues formInputItem = this.formInputValues.FirstOrDefault(x => x.Question == entryBox.ClassId);
 
                         if (formInputItem == null)
                         {
-                            this.formInputValues.Add(new FormInputValues() { Question = entryBox.ClassId, Value = Double.Parse(entryBox.Text) });
+                            this.formInputValues.Add(new FormInputValues() { Question = entryBox.ClassId, Value = value });
                         }
                         else
                         {
-                            formInputItem.Value = Double.Parse(entryBox.Text);
+                            formInputItem.Value = value;
                         }
 
                         view.BackgroundColor = Color.Default;

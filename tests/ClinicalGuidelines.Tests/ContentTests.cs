@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using ClinicalGuidelines.Controls;
 using ClinicalGuidelines.Data;
 using ClinicalGuidelines.Droid.Dependancies;
 using ClinicalGuidelines.Models.FirebaseModels;
 using Firebase.Firestore;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ClinicalGuidelines.Tests
@@ -18,6 +21,13 @@ namespace ClinicalGuidelines.Tests
 
             Assert.Contains("[2] Cardiology\n[3] Pulmonology\n", screens);
             Assert.Equal("== Cardiology\nCARDIOLOGY\nHeart and blood vessel conditions\n# Conditions\n[1] Heart Failure (newstatusicon)\n[2] Atrial Fibrillation\n# Tools\n[3] Weight-Based Dosing\n[4] homeiconblue\n", Phone.Last(screens));
+
+            // an object with an empty header first, changed in a database of this test's own
+            Phone.Start("back");
+            App.FirestoreDB = new FirestoreDB();
+            Send(new FirestoreContentListener((FirestoreDB)App.FirestoreDB), DocumentChange.Type.Modified, "asthma",
+                new Dictionary<string, Java.Lang.Object> { ["Name"] = "Pulmonology > Asthma", ["Title"] = "Asthma", ["GroupingHeader"] = "" });
+            Assert.Contains("Lung and airway conditions\n# \n[1] Asthma\n", Phone.Type("3"));
         }
 
         [Fact]
@@ -31,6 +41,15 @@ namespace ClinicalGuidelines.Tests
             Assert.StartsWith("Weight-Based Dosing Dosing Calculator\nWeight\n", screens[8]);
             Assert.EndsWith("> browser: https://example.org/videos/heart-failure", screens[9].TrimEnd());
             Assert.StartsWith("Heart Failure\n", screens[10]);
+
+            App.FirestoreDB = new FirestoreDB();
+            Send(new FirestoreContentListener((FirestoreDB)App.FirestoreDB), DocumentChange.Type.Modified, "heart-failure-stage-c",
+                new Dictionary<string, Java.Lang.Object> { ["Name"] = "Cardiology > Heart Failure", ["Title"] = "Stage C Heart Failure", ["GroupingHeader"] = "" });
+            Assert.StartsWith("== Stages of Heart Failure\n# \n[1] Stage C Heart Failure\n", Phone.Last(Phone.Type("1")));
+
+            var grid = new SelectionGrid();
+            grid.SetValue(SelectionGrid.ItemsSourceProperty, new ObservableCollection<DisplayObject>(App.FirestoreDB.Content));
+            Assert.Equal(App.FirestoreDB.Content.Count, ((Grid)((ScrollView)grid.Content).Content).Children.Count);
         }
 
         [Fact]

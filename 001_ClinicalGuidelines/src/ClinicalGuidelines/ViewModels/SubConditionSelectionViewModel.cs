@@ -101,7 +101,7 @@ namespace ClinicalGuidelines.ViewModels
                         continue;
                     }
 
-                    if(currentHeader != current.GroupingHeader)
+                    if(subSectionList.Count == 0 || currentHeader != current.GroupingHeader)
                     {
                         currentGroup = new SubConditionGroup { GroupTitle = current.GroupingHeader ?? "" };
                         subSectionList.Add(currentGroup);

@@ -41,11 +41,16 @@ namespace ClinicalGuidelines.Controls
         private static void ItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             SelectionGrid obj = (SelectionGrid)bindable;
+            if (oldValue != null)
+            {
+                ((ObservableCollection<DisplayObject>)oldValue).CollectionChanged -= obj.ItemsSourceCollectionChanged;
+            }
             obj.ItemsSource = (ObservableCollection<DisplayObject>)newValue;
             if (obj.ItemsSource != null)
             {
                 obj.ItemsSource.CollectionChanged -= obj.ItemsSourceCollectionChanged;
                 obj.ItemsSource.CollectionChanged += obj.ItemsSourceCollectionChanged;
+                obj.RenderGrid();
 
             }
         }

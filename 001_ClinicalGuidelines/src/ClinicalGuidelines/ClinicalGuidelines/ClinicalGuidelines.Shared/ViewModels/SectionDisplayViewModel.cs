@@ -96,7 +96,7 @@ namespace ClinicalGuidelines.ViewModels
                     var obj = App.FirestoreDB.FindObjectByReferenceId(objReference);
                     if (obj != null)
                     {
-                        if (lastGroupingHeader != obj.GroupingHeader)
+                        if (selectionGrouping.Count == 0 || lastGroupingHeader != obj.GroupingHeader)
                         {
                             sectionGroup = new SectionGrouping() { GroupTitle = obj.GroupingHeader };
 

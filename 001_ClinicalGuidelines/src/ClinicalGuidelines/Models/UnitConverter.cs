@@ -76,7 +76,7 @@ namespace ClinicalGuidelines.Models
 
         static double KgToStones(double val)
         {
-            return val * 0.1574;
+            return val * 0.15747;
         }
 
         static double KgToGrams(double val)

@@ -16,7 +16,7 @@ namespace ClinicalGuidelines.Controls
         {
             if (!string.IsNullOrWhiteSpace(this.searchBarControl.Text))
             {
-                await Data.NavigationHelper.NavigateToSectionAsync($"searchresults?SearchTerm={this.searchBarControl.Text}");
+                await Data.NavigationHelper.NavigateToSectionAsync($"searchresults?SearchTerm={System.Web.HttpUtility.UrlEncode(this.searchBarControl.Text)}");
             }
         }
     }

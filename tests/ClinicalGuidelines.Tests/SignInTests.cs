@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using ClinicalGuidelines.Models;
 using Xamarin.Essentials;
 using Xunit;
@@ -8,7 +9,7 @@ namespace ClinicalGuidelines.Tests
     public class SignInTests
     {
         [Fact]
-        public void AMemberIsSignedInAfterTheLegalNoticeAndCanLogOutAndInAgain()
+        public async Task AMemberIsSignedInAfterTheLegalNoticeAndCanLogOutAndInAgain()
         {
             using var service = Phone.SignInService("1001", "Member");
 
@@ -19,11 +20,11 @@ namespace ClinicalGuidelines.Tests
             Assert.True(App.FirebaseAuth.IsSignedIn);
             Assert.Equal("1001", Preferences.Get("AptifyUserId", ""));
             Assert.Equal("", Preferences.Get("FirestoreRefreshToken", ""));
-            Assert.NotEmpty(SecureStorage.GetAsync("FirestoreRefreshToken").Result);
+            Assert.NotEmpty(await SecureStorage.GetAsync("FirestoreRefreshToken"));
 
             Assert.StartsWith("== \n(loginheader)\n[1] Login with AAD", Phone.Last(Phone.Type("menu", "5")));
             Assert.False(App.FirebaseAuth.IsSignedIn);
-            Assert.Null(SecureStorage.GetAsync("FirestoreRefreshToken").Result);
+            Assert.Null(await SecureStorage.GetAsync("FirestoreRefreshToken"));
 
             Assert.StartsWith("== HOME", Phone.Last(Phone.Type("1")));
             Assert.Equal("1001", App.FirebaseAuth.User.AptifyUserId);

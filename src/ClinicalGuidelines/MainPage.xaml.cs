@@ -42,14 +42,13 @@ namespace ClinicalGuidelines
         private async void FeedbackItem_Clicked(object sender, System.EventArgs e)
         {
             var defaultEmail = "guidelines@guidelinesorg.example";
-            var m = string.Empty;
 
             try
             {               
                 await Email.ComposeAsync(new EmailMessage
                 {
                     Subject = "Guidelines mobile app feedback",
-                    Body = m,
+                    Body = string.Empty,
                     To = new List<string>() { defaultEmail }
                 });
             }

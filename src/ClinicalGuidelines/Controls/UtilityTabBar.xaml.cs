@@ -79,20 +79,20 @@ namespace ClinicalGuidelines.Controls
 
         private static void HomeButtonVisibleChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var ks = (UtilityTabBar)bindable;
-            ks.HomeButtonVisible = (bool)newValue;
+            var tabBar = (UtilityTabBar)bindable;
+            tabBar.HomeButtonVisible = (bool)newValue;
         }
 
         private static void BookmarkButtonVisibleChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var ks = (UtilityTabBar)bindable;
-            ks.BookmarkButtonVisible = (bool)newValue;
+            var tabBar = (UtilityTabBar)bindable;
+            tabBar.BookmarkButtonVisible = (bool)newValue;
         }
 
         private static void ShareButtonVisibleChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var ks = (UtilityTabBar)bindable;
-            ks.ShareButtonVisible = (bool)newValue;
+            var tabBar = (UtilityTabBar)bindable;
+            tabBar.ShareButtonVisible = (bool)newValue;
         }
 
         async void HomeButton_Clicked(Object sender, EventArgs e)

@@ -36,13 +36,13 @@ namespace ClinicalGuidelines.ViewModels
             }
         }
 
-        public Calculator Calcuator
+        public Calculator Calculator
         {
             get { return calculator; }
             set
             {
                 calculator = value;
-                OnPropertyChanged(nameof(Calcuator));
+                OnPropertyChanged(nameof(Calculator));
             }
         }
         #endregion
@@ -53,8 +53,8 @@ namespace ClinicalGuidelines.ViewModels
             var calculator = App.FirestoreDB.Calculators.FirstOrDefault(x => x.Id == itemId);
             if (calculator != null)
             {
-                Calcuator = calculator;
-                PageTitle = Calcuator.Title + " Dosing Calculator";
+                Calculator = calculator;
+                PageTitle = Calculator.Title + " Dosing Calculator";
             }
         }
         #endregion

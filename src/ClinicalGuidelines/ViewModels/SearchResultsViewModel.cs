@@ -29,7 +29,7 @@ namespace ClinicalGuidelines.ViewModels
         }
         #endregion
 
-        #region Obervables
+        #region Observables
         public string PageTitle
         {
             get { return _pageTitle; }

@@ -4,7 +4,6 @@ using System;
 using ClinicalGuidelines.Models.FirebaseModels;
 using System.Collections.Generic;
 using System.Linq;
-using System.Collections;
 using CommonMark;
 
 namespace ClinicalGuidelines.Controls
@@ -135,7 +134,7 @@ namespace ClinicalGuidelines.Controls
                 horizontalStack.Children.Add(new BorderlessPicker
                 {
                     ClassId = calcInput.Label,
-                    ItemsSource = (IList)calcInput.UnitTypes,
+                    ItemsSource = calcInput.UnitTypes,
                     ItemDisplayBinding = new Binding("Label"),
                     TextColor = Color.Blue,
                     SelectedIndex = 0
@@ -194,17 +193,17 @@ namespace ClinicalGuidelines.Controls
 
                     Console.WriteLine(string.Format("#### Drop Value {0}", dropSelector.SelectedItem));
 
-                    FormInputValues dropInputItem = this.formInputValues.FirstOrDefault(x => x.Question.ToString() == dropSelector.ClassId);
+                    FormInputValues dropInputItem = this.formInputValues.FirstOrDefault(x => x.Question == dropSelector.ClassId);
 
                     var unitType = (CalculatorInputType)dropSelector.SelectedItem;
 
                     if (dropInputItem == null)
                     {
-                        this.formInputValues.Add(new FormInputValues() { Question = dropSelector.ClassId, Type = unitType.Type.ToString() });
+                        this.formInputValues.Add(new FormInputValues() { Question = dropSelector.ClassId, Type = unitType.Type });
                     }
                     else
                     {
-                        dropInputItem.Type = unitType.Type.ToString();
+                        dropInputItem.Type = unitType.Type;
                     }
                 }
             }
@@ -245,8 +244,6 @@ namespace ClinicalGuidelines.Controls
                         strFormula = strFormula.Replace(answer.Question, convAnswer.ToString());
                     }
 
-                    Z.Expressions.Eval.Execute<bool>(strFormula);
-
                     bool boolValue = Z.Expressions.Eval.Execute<bool>(strFormula);
 
                     if (boolValue)
@@ -258,7 +255,7 @@ namespace ClinicalGuidelines.Controls
 
             this.Source = new HtmlWebViewSource
             {
-                Html = htmlText += "</body></html>"
+                Html = htmlText + "</body></html>"
             };
         }
     }

@@ -11,9 +11,9 @@ namespace ClinicalGuidelines.Data
         {
             using (HttpClient client = new HttpClient())
             {
-                if (!(string.IsNullOrWhiteSpace(bearerToken)))
+                if (!string.IsNullOrWhiteSpace(bearerToken))
                 {
-                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearerToken ?? "");
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearerToken);
                 }
                 return await client.GetAsync(url);
             }

@@ -39,13 +39,13 @@ namespace ClinicalGuidelines.Data
             {
                 foreach (var claimIdentity in result.User.Identities)
                 {
-                    user.AptifyUserId = claimIdentity.Claims.FirstOrDefault(x => x.Type == "sub")?.Value.ToString();
-                    user.FirstName = claimIdentity.Claims.FirstOrDefault(x => x.Type == "given_name")?.Value.ToString();
-                    user.LastName = claimIdentity.Claims.FirstOrDefault(x => x.Type == "family_name")?.Value.ToString();
-                    user.Suffix = claimIdentity.Claims.FirstOrDefault(x => x.Type == "suffix")?.Value.ToString();
-                    user.Credentials = claimIdentity.Claims.FirstOrDefault(x => x.Type == "credentials")?.Value.ToString();
-                    user.MemberType = claimIdentity.Claims.FirstOrDefault(x => x.Type == "member_type")?.Value.ToString();
-                    user.MemberCategory = claimIdentity.Claims.FirstOrDefault(x => x.Type == "member_category")?.Value.ToString();
+                    user.AptifyUserId = claimIdentity.Claims.FirstOrDefault(x => x.Type == "sub")?.Value;
+                    user.FirstName = claimIdentity.Claims.FirstOrDefault(x => x.Type == "given_name")?.Value;
+                    user.LastName = claimIdentity.Claims.FirstOrDefault(x => x.Type == "family_name")?.Value;
+                    user.Suffix = claimIdentity.Claims.FirstOrDefault(x => x.Type == "suffix")?.Value;
+                    user.Credentials = claimIdentity.Claims.FirstOrDefault(x => x.Type == "credentials")?.Value;
+                    user.MemberType = claimIdentity.Claims.FirstOrDefault(x => x.Type == "member_type")?.Value;
+                    user.MemberCategory = claimIdentity.Claims.FirstOrDefault(x => x.Type == "member_category")?.Value;
                     user.IdentityRefreshToken = result.AccessToken;
 
                     foreach (var role in claimIdentity.Claims.Where(x => x.Type == "role"))

@@ -63,9 +63,7 @@ namespace ClinicalGuidelines.ViewModels
             var content = App.FirestoreDB.Content.FirstOrDefault(x => x.Id == contentId);
             if (content != null)
             {
-                var head = string.Empty;
-
-                head = @"
+                var head = @"
                     <head>
                         <meta name='viewport' content='width=device-width, initial-scale=1.0, maximum-scale=1.0, user-scalable=no' />
                         <style>

@@ -135,7 +135,7 @@ namespace ClinicalGuidelines.ViewModels
 
                 if (displayObj.Type == ObjectType.Section)
                 {
-                    Section target = App.FirestoreDB.Sections.Where(x => x.Id == displayObj.Id.ToString()).FirstOrDefault();
+                    Section target = App.FirestoreDB.Sections.Where(x => x.Id == displayObj.Id).FirstOrDefault();
 
                     if (target != null)
                     {

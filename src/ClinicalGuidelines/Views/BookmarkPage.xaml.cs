@@ -14,10 +14,7 @@ namespace ClinicalGuidelines.Views
 
         protected override void OnAppearing()
         {
-#pragma warning disable CS8604 // BindingContext
-            BookmarkPageViewModel BookmarkPageVM = (BookmarkPageViewModel)BindingContext;
-#pragma warning restore CS8604
-            BookmarkPageVM.SetPageDisplay();
+            ((BookmarkPageViewModel)BindingContext).SetPageDisplay();
         }
     }
 }

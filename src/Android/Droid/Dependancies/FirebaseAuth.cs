@@ -45,7 +45,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
                 new CustomSignInCompleteListener(this, user, handler));
             }
 
-            return (Firebase.Auth.FirebaseAuth.Instance.CurrentUser != null) ? !string.IsNullOrWhiteSpace(Firebase.Auth.FirebaseAuth.Instance.CurrentUser?.Uid) : false;
+            return !string.IsNullOrWhiteSpace(Firebase.Auth.FirebaseAuth.Instance.CurrentUser?.Uid);
         }
 
         public bool SignOut()

@@ -28,7 +28,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
             for (var i = 0; i < snapshot.DocumentChanges.Count; i++)
             {
                 var change = snapshot.DocumentChanges[i];
-                var newItem = new BookmarkSpot
+                var newObject = new BookmarkSpot
                 {
                     Id = change.Document.Id,
                     UserId = (change.Document.Data.ContainsKey("UserId") && change.Document.Data["UserId"] != null) ? change.Document.Data["UserId"].ToString() : null,
@@ -37,7 +37,6 @@ namespace ClinicalGuidelines.Droid.Dependancies
                     Type = (change.Document.Data.ContainsKey("Type") && change.Document.Data["Type"] != null) ? change.Document.Data["Type"].ToString() : null,
                 };
 
-                var newObject = (BookmarkSpot)newItem;
                 var existingObject = database.Bookmarks.Where(x => x.Id == change.Document.Id).FirstOrDefault();
 
                 if (change.GetType() == DocumentChange.Type.Added)

@@ -30,7 +30,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
             for (var i = 0; i < snapshot.DocumentChanges.Count; i++)
             {
                 var change = snapshot.DocumentChanges[i];
-                var newItem = new Calculator
+                var newObject = new Calculator
                 {
                     Type = ObjectType.Calculator,
                     Id = change.Document.Id,
@@ -41,8 +41,6 @@ namespace ClinicalGuidelines.Droid.Dependancies
                     CreatedDate = (change.Document.Data.ContainsKey("CreatedDate") && change.Document.Data["CreatedDate"] != null) ? DateTimeOffset.FromUnixTimeSeconds(GetTimestampSeconds(change.Document.Data["CreatedDate"])).DateTime : default,
 
                 };
-
-                var newObject = (Calculator)newItem;
 
                 if (change.Document.Data.ContainsKey("Definition") && change.Document.Data["Definition"] != null)
                 {

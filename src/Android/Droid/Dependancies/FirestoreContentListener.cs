@@ -29,7 +29,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
             for (var i = 0; i < snapshot.DocumentChanges.Count; i++)
             {
                 var change = snapshot.DocumentChanges[i];
-                var newItem = new Content
+                var newObject = new Content
                 {
                     Type = ObjectType.Content,
                     Id = change.Document.Id,
@@ -42,7 +42,6 @@ namespace ClinicalGuidelines.Droid.Dependancies
                     CreatedDate = (change.Document.Data.ContainsKey("CreatedDate") && change.Document.Data["CreatedDate"] != null) ? DateTimeOffset.FromUnixTimeSeconds(GetTimestampSeconds(change.Document.Data["CreatedDate"])).DateTime : default,
                 };
 
-                var newObject = (Content)newItem;
                 var existingObject = database.Content.Where(x => x.Id == change.Document.Id).FirstOrDefault();
 
                 if (change.GetType() == DocumentChange.Type.Added)

@@ -29,7 +29,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
             for (var i = 0; i < snapshot.DocumentChanges.Count; i++)
             {
                 var change = snapshot.DocumentChanges[i];
-                var newItem = new MediaReference
+                var newObject = new MediaReference
                 {
                     Type = ObjectType.MediaReference,
                     Id = change.Document.Id,
@@ -41,7 +41,6 @@ namespace ClinicalGuidelines.Droid.Dependancies
                     CreatedDate = (change.Document.Data.ContainsKey("CreatedDate") && change.Document.Data["CreatedDate"] != null) ? DateTimeOffset.FromUnixTimeSeconds(GetTimestampSeconds(change.Document.Data["CreatedDate"])).DateTime : default,
                 };
 
-                var newObject = (MediaReference)newItem;
                 var existingObject = database.MediaReferences.Where(x => x.Id == change.Document.Id).FirstOrDefault();
 
                 if (change.GetType() == DocumentChange.Type.Added)

@@ -30,7 +30,7 @@ namespace ClinicalGuidelines.Droid.Dependancies
             for (var i = 0; i < snapshot.DocumentChanges.Count; i++)
             {
                 var change = snapshot.DocumentChanges[i];
-                var newItem = new Section
+                var newObject = new Section
                 {
                     Type = ObjectType.Section,
                     Id = change.Document.Id,
@@ -43,7 +43,6 @@ namespace ClinicalGuidelines.Droid.Dependancies
                     CreatedDate = (change.Document.Data.ContainsKey("CreatedDate") && change.Document.Data["CreatedDate"] != null) ? DateTimeOffset.FromUnixTimeSeconds(GetTimestampSeconds(change.Document.Data["CreatedDate"])).DateTime : default,
                 };
 
-                var newObject = (Section)newItem;
                 var existingObject = database.Sections.Where(x => x.Id == change.Document.Id).FirstOrDefault();
 
                 if (change.GetType() == DocumentChange.Type.Added)

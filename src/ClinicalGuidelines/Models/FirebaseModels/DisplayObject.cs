@@ -20,7 +20,7 @@ namespace ClinicalGuidelines.Models.FirebaseModels
 
         public bool IsNew
         {
-            get => ((CreatedDate.CompareTo(DateTime.Now.AddDays(-14)) >= 0)) ? true : false;
+            get => CreatedDate.CompareTo(DateTime.Now.AddDays(-14)) >= 0;
         }
 
         public ObjectType Type { get; set; }

@@ -1,15 +1,11 @@
 // Stand-in for Xamarin.Essentials.Preferences: the device's key/value settings, kept in memory, or between starts in a file under the folder named by DEVICE_STORAGE.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
 
 namespace Xamarin.Essentials
 {
     public static class Preferences
     {
-        private static readonly string storage = Environment.GetEnvironmentVariable("DEVICE_STORAGE");
-
         private static readonly Dictionary<string, object> values = Load();
 
         public static string Get(string key, string defaultValue)
@@ -43,9 +39,10 @@ namespace Xamarin.Essentials
         private static Dictionary<string, object> Load()
         {
             var loaded = new Dictionary<string, object>();
-            if (!string.IsNullOrEmpty(storage) && File.Exists(Path.Combine(storage, "preferences.json")))
+            var text = DeviceStorage.Read("preferences.json");
+            if (text != null)
             {
-                using (var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(storage, "preferences.json"))))
+                using (var json = JsonDocument.Parse(text))
                 {
                     foreach (var value in json.RootElement.EnumerateObject())
                     {
@@ -58,11 +55,7 @@ namespace Xamarin.Essentials
 
         private static void Save()
         {
-            if (!string.IsNullOrEmpty(storage))
-            {
-                Directory.CreateDirectory(storage);
-                File.WriteAllText(Path.Combine(storage, "preferences.json"), JsonSerializer.Serialize(values));
-            }
+            DeviceStorage.Write("preferences.json", values);
         }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for Xamarin.Essentials.SecureStorage: on the phone the values are encrypted with a key of the Android KeyStore; here they are kept in memory, or between starts in a file of their own under the folder named by DEVICE_STORAGE.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
 using System.Threading.Tasks;
 
@@ -9,10 +7,8 @@ namespace Xamarin.Essentials
 {
     public static class SecureStorage
     {
-        private static readonly string storage = Environment.GetEnvironmentVariable("DEVICE_STORAGE");
-
-        private static readonly Dictionary<string, string> values = !string.IsNullOrEmpty(storage) && File.Exists(Path.Combine(storage, "secure-storage.json"))
-            ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(storage, "secure-storage.json")))
+        private static readonly Dictionary<string, string> values = DeviceStorage.Read("secure-storage.json") is string text
+            ? JsonSerializer.Deserialize<Dictionary<string, string>>(text)
             : new Dictionary<string, string>();
 
         public static Task<string> GetAsync(string key)
@@ -35,11 +31,7 @@ namespace Xamarin.Essentials
 
         private static void Save()
         {
-            if (!string.IsNullOrEmpty(storage))
-            {
-                Directory.CreateDirectory(storage);
-                File.WriteAllText(Path.Combine(storage, "secure-storage.json"), JsonSerializer.Serialize(values));
-            }
+            DeviceStorage.Write("secure-storage.json", values);
         }
     }
 }
